@@ -41,7 +41,7 @@ namespace PanicRoom
                 // The delegate reads the entry each time Kit calls it. Negative settings become 0,
                 // which the description calls free.
                 Kit.PriceMultiplier = () => Mathf.Max(0f, _price?.Value ?? 1f);
-                ElleFen.FortifyApi.SetNotifyIcon("safe");
+                FybCommon.FortifyApi.SetNotifyIcon("safe");
                 // StackLimit is 1 for the room, 4 for secret doors and 8 for bookshelf walls.
                 Catalog.Add(new ItemSpec
                 {
