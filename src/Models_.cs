@@ -151,17 +151,18 @@ namespace PanicRoom
             // row.
             int R = r.Next(10);
             // Occasional ceramic vase near the middle of the row
+            float cx = 0;
             if (R == 0)
             {
-                float cx = x0 + (x1 - x0) * (0.25f + 0.5f * (float)r.NextDouble());
+                cx = x0 + (x1 - x0) * (0.25f + 0.5f * (float)r.NextDouble());
                 Models.Rod(p, new Vector3(cx, y + 0.11f, front - 0.12f), 0.055f, 0.22f, Ceramic);
                 Models.Rod(p, new Vector3(cx, y + 0.235f, front - 0.12f), 0.030f, 0.03f, Ceramic);
             }
             while (x < x1 - 0.03f)
             {
-                // In a vase row, any position within 0.12 m of the row's exact centre is skipped
-                // in 0.02 m steps, so no books are placed there.
-                if (R == 0 && Mathf.Abs(x - (x0 + (x1 - x0) * 0.5f)) < 0.12f) { x += 0.02f; continue; }
+                // In a vase row, any position within 0.12 m of the vase is skipped in 0.02 m
+                // steps, so no books are placed there.
+                if (R == 0 && Mathf.Abs(x - cx) < 0.12f) { x += 0.02f; continue; }
                 // One draw chooses the next item: below 0.07 a flat stack, 0.07 to 0.10 an empty
                 // gap, 0.10 to 0.12 a bookend (only past the first 0.1 m), and anything else a
                 // standing book, which is about 88% of draws.
@@ -254,9 +255,9 @@ namespace PanicRoom
             var col = new GameObject("pr_door");
             col.transform.SetParent(body.transform, false);
             var box = col.AddComponent<BoxCollider>();
-            // The collider spans z 0.0 to 0.41, which covers the bookcase that Shelf sets from
+            // The collider spans z -0.01 to 0.48, which covers the bookcase that Shelf sets from
             // 0.12 to 0.48, and the full width and height.
-            box.center = new Vector3(0, h * 0.5f, 0.2f); box.size = new Vector3(w, h, 0.42f);
+            box.center = new Vector3(0, h * 0.5f, 0.235f); box.size = new Vector3(w, h, 0.49f);
         }
 
         // Placed standalone: a full-wall bookcase hinged at its left end
