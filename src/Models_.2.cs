@@ -86,9 +86,9 @@ internal static class Models_
         var col = new GameObject("pr_door");
         col.transform.SetParent(body.transform, false);
         var bc = col.AddComponent<BoxCollider>();
-        // Spans z -0.01 to 0.41, covering the back plate and most of the shelf depth.
-        bc.center = new Vector3(0, h * 0.5f, 0.2f);
-        bc.size = new Vector3(w, h, 0.42f);
+        // Spans z -0.01 to 0.47, covering the back plate and the whole shelf depth.
+        bc.center = new Vector3(0, h * 0.5f, 0.23f);
+        bc.size = new Vector3(w, h, 0.48f);
     }
 
     // the secret shelf: press E to swing it open/shut
