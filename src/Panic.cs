@@ -80,7 +80,7 @@ public static class PanicDev
         {
             // Only secret shelves count. Comparing the squared distance with 4 skips anything
             // farther than 2 m, and the first match ends the loop whatever the result.
-            if (p?.Go == null || p.Spec.Id != "pr_secretshelf") continue;
+            if (p?.Go == null || p.Spec.Id != PanicCore.ShelfId) continue;
             if ((p.Go.transform.position - new Vector3(x, y, z)).sqrMagnitude > 4f) continue;
             // A direct child lookup comes first, then a depth-first search of the whole hierarchy.
             var hinge = p.Go.transform.Find("pr_hinge") ?? FindDeep(p.Go.transform, "pr_hinge");
@@ -159,7 +159,7 @@ internal static class Rooms
         foreach (var p in WoodKit.Placement.Items)
         {
             if (p?.Go == null || p.Spec == null) continue;
-            if (p.Spec.Id != "pr_panicroom" && p.Spec.Id != "pr_secretshelf") continue;
+            if (p.Spec.Id != PanicCore.RoomId && p.Spec.Id != PanicCore.ShelfId) continue;
             var hinge = Find(p.Go.transform, "pr_hinge");
             if (hinge != null)
             {
@@ -232,7 +232,7 @@ internal static class Rooms
         // The box is tested in the room's local space, so it follows the room's position and
         // rotation. For example, local (1.0, 1.0, -1.2) is inside, while (1.6, 1.0, 0) fails on x.
         // Secret shelves never count.
-        if (p?.Go == null || p.Spec.Id != "pr_panicroom") return false;
+        if (p?.Go == null || p.Spec.Id != PanicCore.RoomId) return false;
         var local = p.Go.transform.InverseTransformPoint(pos);
         return Mathf.Abs(local.x) < 1.55f && local.z > -1.55f && local.z < 1.55f
             && local.y > -0.5f && local.y < 2.6f;
@@ -266,7 +266,7 @@ internal static class Rooms
         var p = WoodKit.Placement.FindByUid(uid);
         if (p != null && args.Length >= 1 && int.TryParse(args[0], out int state))
         {
-            p.Channel = Mathf.Clamp(state, 0, 3);
+            p.Channel = Mathf.Clamp(state, Closed, Lockdown);
             WoodKit.Placement.UpdateRecord(p);
             Reparse(p);
         }
