@@ -63,8 +63,7 @@ namespace PanicRoom
             // The index picks both the colour and the material name, so there are at most twelve
             // book materials. The last argument is 0.38 for indices 0, 4 and 6 and 0.18 for all
             // the others.
-            var c = Spines[i];
-            return Models.Mat("paint_book" + i, c, 0f, i == 6 || i == 4 || i == 0 ? 0.38f : 0.18f);
+            return Models.Mat("paint_book" + i, Spines[i], 0f, i == 6 || i == 4 || i == 0 ? 0.38f : 0.18f);
         }
 
         // The bookcase built as one wall of shelving, so it has to be stepped over
@@ -147,12 +146,12 @@ namespace PanicRoom
             // Walks left to right with x as the next free position, starting at a small random
             // offset of up to 0.04 m.
             float x = x0 + (float)r.NextDouble() * 0.04f;
-            // About one row in ten (R == 0) gets a vase placed somewhere in the middle half of the
+            // About one row in ten (vaseRoll == 0) gets a vase placed somewhere in the middle half of the
             // row.
-            int R = r.Next(10);
+            int vaseRoll = r.Next(10);
             // Occasional ceramic vase near the middle of the row
             float cx = 0;
-            if (R == 0)
+            if (vaseRoll == 0)
             {
                 cx = x0 + (x1 - x0) * (0.25f + 0.5f * (float)r.NextDouble());
                 Models.Rod(p, new Vector3(cx, y + 0.11f, front - 0.12f), 0.055f, 0.22f, Ceramic);
@@ -162,7 +161,7 @@ namespace PanicRoom
             {
                 // In a vase row, any position within 0.12 m of the vase is skipped in 0.02 m
                 // steps, so no books are placed there.
-                if (R == 0 && Mathf.Abs(x - cx) < 0.12f) { x += 0.02f; continue; }
+                if (vaseRoll == 0 && Mathf.Abs(x - cx) < 0.12f) { x += 0.02f; continue; }
                 // One draw chooses the next item: below 0.07 a flat stack, 0.07 to 0.10 an empty
                 // gap, 0.10 to 0.12 a bookend (only past the first 0.1 m), and anything else a
                 // standing book, which is about 88% of draws.
@@ -327,17 +326,17 @@ namespace PanicRoom
             // centred at 2.4.
             Solid(a, "pr_wall_ft", new Vector3(dwx, (H + dwH) * 0.5f, D * 0.5f), new Vector3(dwW, H - dwH, T), Steel);
             // Bookshelf outer faces either side of the doorway
-            var outq = new GameObject("pr_out_l").transform;
-            outq.SetParent(a, false);
+            var outL = new GameObject("pr_out_l").transform;
+            outL.SetParent(a, false);
             // The outer bookcases stand on the outside face of the front wall (z = 1.64), each
             // centred on its wall piece. Seeds 3 and 5 keep their books from matching each other
             // or the door.
-            outq.localPosition = new Vector3(leftEdge + lw * 0.5f, 0, D * 0.5f + T * 0.5f);
-            Shelf(outq, lw, dwH, 3);
-            var outh = new GameObject("pr_out_r").transform;
-            outh.SetParent(a, false);
-            outh.localPosition = new Vector3(rightEdge - rw * 0.5f, 0, D * 0.5f + T * 0.5f);
-            Shelf(outh, rw, dwH, 5);
+            outL.localPosition = new Vector3(leftEdge + lw * 0.5f, 0, D * 0.5f + T * 0.5f);
+            Shelf(outL, lw, dwH, 3);
+            var outR = new GameObject("pr_out_r").transform;
+            outR.SetParent(a, false);
+            outR.localPosition = new Vector3(rightEdge - rw * 0.5f, 0, D * 0.5f + T * 0.5f);
+            Shelf(outR, rw, dwH, 5);
             // A 0.32 m deep wooden header across the full width above the doorway, flush with the
             // depth of the bookcases below it.
             Models.Box(a, new Vector3(0, (H + dwH) * 0.5f, D * 0.5f + T * 0.5f + 0.16f),
@@ -347,9 +346,9 @@ namespace PanicRoom
             Door(a, new Vector3(dwx - dwW * 0.5f, 0, D * 0.5f + T * 0.5f + 0.02f), dwW, dwH, 11);
 
             // Bed along the back wall
-            var bed = Models.Box(a, new Vector3(1f, 0.22f, -0.6f), new Vector3(0.85f, 0.08f, 1.9f), SteelDark);
-            var mat = Models.Box(a, new Vector3(1f, 0.30f, -0.6f), new Vector3(0.8f, 0.1f, 1.85f), Fabric);
-            var pillow = Models.Box(a, new Vector3(1f, 0.38f, -1.35f), new Vector3(0.6f, 0.08f, 0.3f), White);
+            Models.Box(a, new Vector3(1f, 0.22f, -0.6f), new Vector3(0.85f, 0.08f, 1.9f), SteelDark);
+            Models.Box(a, new Vector3(1f, 0.30f, -0.6f), new Vector3(0.8f, 0.1f, 1.85f), Fabric);
+            Models.Box(a, new Vector3(1f, 0.38f, -1.35f), new Vector3(0.6f, 0.08f, 0.3f), White);
             // i % 2 picks the left or right side and i < 2 picks the head or foot end, giving one
             // leg at each corner.
             for (int i = 0; i < 4; i++)
